@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public abstract class ConsoleCommand : ConsoleInterface
+public abstract class ConsoleCommand : ScriptableObject, ConsoleInterface
 {
     [SerializeField] protected string commandWord = string.Empty;
     public string CommandWord => commandWord;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Easings;
 
 //Gets methods that are included in other scripts 
 public class MathLibrary
