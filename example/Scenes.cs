@@ -88,7 +88,7 @@ public static class Scenes
         player.AddComponent<EntityMovement>();
         var movement = player.AddComponent<PlayerMovement>();
         Assets.Set(movement, "baseMovementSpeed", assets.playerSpeed);
-        player.AddComponent<Dash>();
+        Assets.Set(player.AddComponent<Dash>(), "dashSpeed", 15f);
         var health = player.AddComponent<EntityHealth>();
         Assets.Set(health, "currentHealth", 5f);
         Assets.Set(health, "maxHealth", assets.playerMaxHealth);
