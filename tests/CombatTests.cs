@@ -3,61 +3,17 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Tilemaps;
 using Xunit;
+using static Play;
 
 /// <summary>
 /// Aiming, shooting, projectiles, health, knockback and explosions in the start's scene.
 /// </summary>
 public class CombatTests
 {
-    private static Tilemap walls;
-    private static Vector3 player;
-
-    /// <summary>
-    /// The start's scene with the level's walls, enemies and chests taken away, the player on a whole
-    /// cell; walls are then set where a test needs them.
-    /// </summary>
-    private static void Arena(int seed)
-    {
-        Program.Boot(seed);
-        MiscMapInformation map = Scenes.levelGenerator.miscMapInformation;
-        walls = Scenes.levelGenerator.GrabWallTilemap();
-        walls.ClearAllTiles();
-        foreach (Transform t in new[] { walls.transform, map.enemyParent.transform, map.chestParent.transform })
-        {
-            foreach (Transform child in t)
-            {
-                Object.DestroyImmediate(child.gameObject);
-            }
-        }
-        Scenes.player.transform.position = player = new Vector3(20.5f, 20.5f);
-    }
-
-    /// <summary>
-    /// A column of walls at x from y-3 to y+3, each with a basic wall object as generation places them.
-    /// </summary>
-    private static void WallColumn(int x, int y)
-    {
-        for (int cell = y - 3; cell <= y + 3; cell++)
-        {
-            walls.SetTile(new Vector3Int(x, cell, 0), Scenes.levelGenerator.levelDefinition.tileSetDefinition.tileMapper.basicWall);
-            Object.Instantiate(Scenes.assets.basicWall, walls.transform).transform.position = new Vector3(x + 0.5f, cell + 0.5f);
-        }
-    }
-
     private static void AimAt(Vector3 point)
     {
         Assets.Get<GameObject>(Scenes.player.GetComponent<PlayerAimingAndShooting>(), "_Reticle").transform.position = point;
     }
-
-    private static GameObject Enemy(Vector3 position)
-    {
-        GameObject enemy = Object.Instantiate(Scenes.levelGenerator.levelDefinition.enemyPrefabs.mediumEnemy,
-            Scenes.levelGenerator.miscMapInformation.enemyParent.transform);
-        enemy.transform.position = position;
-        return enemy;
-    }
-
-    private static float Health(GameObject entity) => Assets.Get<float>(entity.GetComponent<EntityHealth>(), "currentHealth");
 
     [Fact]
     public void LookMovesTheReticleInViewAndTheWeaponFollowsAndFlips()
