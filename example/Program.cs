@@ -169,6 +169,15 @@ public static class Program
             " | timeScale " + Time.timeScale +
             " | console " + (Scenes.consoleCanvas.activeSelf ? "open" : "closed") +
             " | pause menu " + (Scenes.pauseCanvas.activeSelf ? "open" : "closed") +
-            " | buff screen " + (Scenes.buffCanvas.activeSelf ? "open" : "closed");
+            " | buff screen " + (Scenes.buffCanvas.activeSelf ? "open" + Pointed() : "closed");
+    }
+
+    /// <summary>
+    /// The buff name and description the buff screen shows, if any.
+    /// </summary>
+    private static string Pointed()
+    {
+        BuffSelectionUI buffs = Scenes.buffCanvas.GetComponent<BuffSelectionUI>();
+        return buffs.buffName.text == "" ? "" : " (" + buffs.buffName.text + ": " + buffs.buffDescription.text + ")";
     }
 }

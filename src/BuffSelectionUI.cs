@@ -65,6 +65,7 @@ public class BuffSelectionUI : MonoBehaviour
     public void ActivateBuff(int buttonIndex)
     {
         randomBuffs[buttonIndex].active = true;
+        randomBuffs[buttonIndex].ApplyBuff();
     }
     private void OnEnable()
     {
