@@ -74,8 +74,8 @@ public class DrunkardsWalk
 
     /// <summary>
     /// The chest and enemy tallies are recreated here, because their Determine methods call Add for
-    /// fixed keys. Adding the same key twice would throw. The spawn-candidate lists are never
-    /// cleared, so a second call on the same instance keeps the first run's positions.
+    /// fixed keys. Adding the same key twice would throw. The spawn-candidate lists are cleared with
+    /// them, so a second call on the same instance starts from its own positions.
     /// </summary>
     public void StartMapGeneration(
         MapGenerationTileInfo mapTilesAndTileMaps,
@@ -85,6 +85,8 @@ public class DrunkardsWalk
         //Initialize starting values.
         enemyDictionary = new Dictionary<string, float>();
         chestDictionary = new Dictionary<string, float>();
+        ammoChestSpawns.Clear();
+        weaponChestSpawns.Clear();
         tilesAndTileMaps = mapTilesAndTileMaps;
         mapInfo = miscMapInformation;
         levelDef = levelDefinition;
@@ -222,6 +224,9 @@ public class DrunkardsWalk
                     walkers.Add(newWalker);
                 }
             }
+
+            // Keep walkers out of the player start block; the border check runs last and wins.
+            WalkerAvoidPlayerStartPoint();
 
             // Prevent walkers from moving too close to the map border
             WalkerAvoidGridBorder();
@@ -630,17 +635,17 @@ public class DrunkardsWalk
         bool validPlacement = false;
         Vector2 randomPos;
         int attempts = 0;
-        // Each outer pass retries until one chest is placed. Nothing ends the loop if the
-        // candidate list runs out or holds only rejected spots.
+        // Each outer pass retries until one chest is placed. A rejected candidate leaves its list,
+        // and a list that runs out makes the index throw.
         while (chestDictionary["Ammo Chest"] > 0)
         {
             validPlacement = false;
             do
             {
                 var toSpawn = level.chestPrefabs.ammoChest;
-                // The int Range upper bound is exclusive, so the last list entry is never picked.
-                // An empty list makes Range return 0 and the index throws.
-                Vector2 spawnPoint = ammoChestSpawns[UnityEngine.Random.Range(0, ammoChestSpawns.Count - 1)];
+                // The int Range upper bound is exclusive, so every list entry can be picked. An
+                // empty list makes Range return 0 and the index throws.
+                Vector2 spawnPoint = ammoChestSpawns[UnityEngine.Random.Range(0, ammoChestSpawns.Count)];
                 var checkedVector3 = new Vector3(spawnPoint.x + 0.5f, spawnPoint.y + 0.5f, 0);
                 if (ValidPlacement(checkedVector3, 0, LevelTile.floor) &&
                     ValidChestPlacementFromPlayer(checkedVector3))
@@ -650,15 +655,14 @@ public class DrunkardsWalk
                         validPlacement = true;
                         SpawnAChest(checkedVector3, toSpawn);
                         chestDictionary["Ammo Chest"]--;
-                        // Candidates are stored uncentred, so removing the centred position
-                        // matches nothing unless the values happen to coincide.
-                        ammoChestSpawns.Remove(checkedVector3);
+                        // Candidates are stored uncentred, so the drawn cell itself is removed.
+                        ammoChestSpawns.Remove(spawnPoint);
                         chestSpawnsSpawned.Add(checkedVector3);
                     }
                 }
                 else
                 {
-                    ammoChestSpawns.Remove(checkedVector3);
+                    ammoChestSpawns.Remove(spawnPoint);
                 }
             } while (validPlacement == false);
         }
@@ -670,7 +674,7 @@ public class DrunkardsWalk
             do
             {
                 var toSpawn = level.chestPrefabs.weaponChest;
-                Vector2 spawnPoint = weaponChestSpawns[UnityEngine.Random.Range(0, weaponChestSpawns.Count - 1)];
+                Vector2 spawnPoint = weaponChestSpawns[UnityEngine.Random.Range(0, weaponChestSpawns.Count)];
                 var checkedVector3 = new Vector3(spawnPoint.x + 0.5f, spawnPoint.y + 0.5f, 0);
                 if (ValidPlacement(checkedVector3, 0, LevelTile.floor) &&
                     ValidChestPlacementFromPlayer(checkedVector3))
@@ -680,13 +684,13 @@ public class DrunkardsWalk
                         validPlacement = true;
                         SpawnAChest(checkedVector3, toSpawn);
                         chestDictionary["Weapon Chest"]--;
-                        weaponChestSpawns.Remove(checkedVector3);
+                        weaponChestSpawns.Remove(spawnPoint);
                         chestSpawnsSpawned.Add(checkedVector3);
                     }
                 }
                 else
                 {
-                    weaponChestSpawns.Remove(checkedVector3);
+                    weaponChestSpawns.Remove(spawnPoint);
                 }
             } while (validPlacement == false);
         }
@@ -699,7 +703,7 @@ public class DrunkardsWalk
             {
                 var toSpawn = level.chestPrefabs.largeWeaponChest;
                 // Large weapon chests draw from the same candidate list as weapon chests.
-                Vector2 spawnPoint = weaponChestSpawns[UnityEngine.Random.Range(0, weaponChestSpawns.Count - 1)];
+                Vector2 spawnPoint = weaponChestSpawns[UnityEngine.Random.Range(0, weaponChestSpawns.Count)];
                 var checkedVector3 = new Vector3(spawnPoint.x + 0.5f, spawnPoint.y + 0.5f, 0);
                 if (ValidPlacement(checkedVector3, 0, LevelTile.floor) &&
                     ValidChestPlacementFromPlayer(checkedVector3))
@@ -709,13 +713,13 @@ public class DrunkardsWalk
                         validPlacement = true;
                         SpawnAChest(checkedVector3, toSpawn);
                         chestDictionary["Large Weapon Chest"]--;
-                        weaponChestSpawns.Remove(checkedVector3);
+                        weaponChestSpawns.Remove(spawnPoint);
                         chestSpawnsSpawned.Add(checkedVector3);
                     }
                 }
                 else
                 {
-                    weaponChestSpawns.Remove(checkedVector3);
+                    weaponChestSpawns.Remove(spawnPoint);
                 }
             } while (validPlacement == false);
         }

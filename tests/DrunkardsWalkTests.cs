@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 using Xunit;
@@ -77,5 +79,93 @@ public class DrunkardsWalkTests
     {
         DrunkardsWalk walk = Generate(Definition(type, 150, 0.1f), 5);
         Assert.InRange(Floors(walk), target, target * 3 / 2);
+    }
+
+    private static LevelDefinition ChestLevel()
+    {
+        LevelDefinition definition = Definition(LevelDefinition.FloorPlacementCounterType.BY_FLOORCOUNT, 300, 0);
+        definition.chests.maxAmmoChestsToSpawn = 1;
+        return definition;
+    }
+
+    private static List<Vector2> AmmoCandidates(DrunkardsWalk walk) => new List<Vector2>(Assets.Get<List<Vector2>>(walk, "ammoChestSpawns"));
+
+    private static Vector2[] ChestCells(MiscMapInformation map) =>
+        map.chestParent.transform.Cast<Transform>().Select(t => (Vector2)t.position - new Vector2(0.5f, 0.5f)).ToArray();
+
+    /// <summary>
+    /// The ammo chest candidates a seed gives: with no chest rolled, none is drawn or removed, and
+    /// Random runs the same until chests are placed.
+    /// </summary>
+    private static List<Vector2> CandidatesOf(LevelDefinition definition, int seed)
+    {
+        definition.chestChances.ammoChestChance = 0;
+        List<Vector2> candidates = AmmoCandidates(Generate(definition, seed));
+        definition.chestChances.ammoChestChance = 1;
+        return candidates;
+    }
+
+    [Fact]
+    public void TheLastCandidateCanBePicked()
+    {
+        LevelDefinition definition = ChestLevel();
+        bool lastPicked = false;
+        for (int seed = 1; seed <= 40 && !lastPicked; seed++)
+        {
+            List<Vector2> candidates = CandidatesOf(definition, seed);
+            MiscMapInformation map = Map();
+            Generate(definition, seed, map);
+            lastPicked = candidates.Count > 1 && ChestCells(map).Single() == candidates[candidates.Count - 1];
+        }
+        Assert.True(lastPicked);
+    }
+
+    [Fact]
+    public void AsManyChestsAsCandidatesCompletesAndUsesThemUp()
+    {
+        LevelDefinition definition = ChestLevel();
+        int seed = 1;
+        List<Vector2> candidates = CandidatesOf(definition, seed);
+        while (candidates.Count < 2 || candidates.Distinct().Count() != candidates.Count)
+        {
+            candidates = CandidatesOf(definition, ++seed);
+        }
+        definition.chests.maxAmmoChestsToSpawn = (uint)candidates.Count;
+        MiscMapInformation map = Map();
+        Task<DrunkardsWalk> run = Task.Run(() => Generate(definition, seed, map));
+        Assert.True(run.Wait(5000));
+        Assert.Equal(candidates.OrderBy(c => c.x).ThenBy(c => c.y), ChestCells(map).OrderBy(c => c.x).ThenBy(c => c.y));
+        Assert.Empty(AmmoCandidates(run.Result));
+    }
+
+    [Fact]
+    public void SecondGenerationPlacesChestsOnItsOwnCandidatesOnly()
+    {
+        LevelDefinition definition = ChestLevel();
+        definition.chests.maxAmmoChestsToSpawn = 2;
+        definition.chestChances.ammoChestChance = 0;
+        DrunkardsWalk walk = Generate(definition, 7);
+        List<Vector2> second = CandidatesOf(definition, 8);
+        MiscMapInformation map = Map();
+        Generate(definition, 8, map, walk);
+        Assert.All(ChestCells(map), cell => Assert.Contains(cell, second));
+        Assert.Empty(AmmoCandidates(walk).Except(second));
+    }
+
+    [Fact]
+    public void WalkersLeaveTheStartBlockWithoutRooms()
+    {
+        LevelDefinition definition = Definition(LevelDefinition.FloorPlacementCounterType.BY_FLOORCOUNT, 1000, 0);
+        definition.chanceToSpawnRoom = 0;
+        MiscMapInformation map = Map();
+        DrunkardsWalk walk = Generate(definition, 9, map);
+        Vector3 start = map.levelStart.transform.position - new Vector3(0.5f, 0.5f);
+        for (int x = (int)start.x - 1; x <= (int)start.x; x++)
+        {
+            for (int y = (int)start.y - 1; y <= (int)start.y; y++)
+            {
+                Assert.Equal(DrunkardsWalk.LevelTile.playerStart, walk.grid[x, y]);
+            }
+        }
     }
 }
