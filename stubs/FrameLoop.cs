@@ -23,8 +23,6 @@ namespace UnityEngine
         public static float time => (float)now;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
         public static float unscaledDeltaTime => unscaledFrameDelta;
-        public static float unscaledTime => (float)unscaledNow;
-        public static float realtimeSinceStartup => (float)unscaledNow;
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame(float length)

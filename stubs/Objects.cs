@@ -32,7 +32,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => instanceId;
-        public override string ToString() => name;
 
         public static void Destroy(Object obj) => FrameLoop.QueueDestroy(obj);
 
@@ -266,29 +265,9 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        [SerializeField] private bool enabledState = true;
+        public bool enabled { get; set; } = true;
 
-        /// <summary>
-        /// On an active object, switching calls OnEnable or OnDisable.
-        /// </summary>
-        public bool enabled
-        {
-            get => enabledState;
-            set
-            {
-                if (value == enabledState)
-                {
-                    return;
-                }
-                enabledState = value;
-                if (this is MonoBehaviour behaviour && behaviour.awoken && gameObject.activeInHierarchy)
-                {
-                    FrameLoop.Call(this, value ? "OnEnable" : "OnDisable");
-                }
-            }
-        }
-
-        public bool isActiveAndEnabled => enabledState && !destroyed && gameObject.activeInHierarchy;
+        public bool isActiveAndEnabled => enabled && !destroyed && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -147,7 +147,6 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
-        public Vector2 point;
         public Vector2 normal;
     }
 
@@ -156,8 +155,6 @@ namespace UnityEngine
         public Collider2D collider;
         public Transform transform;
         public ContactPoint2D[] contacts;
-
-        public GameObject gameObject => collider.gameObject;
     }
 
     public static class Physics2D
@@ -335,7 +332,7 @@ namespace UnityEngine
             {
                 collider = other,
                 transform = other.attachedRigidbody == null ? other.transform : other.attachedRigidbody.transform,
-                contacts = new[] { new ContactPoint2D { normal = normal, point = (Vector2)mine.center - normal * mine.extents.x } }
+                contacts = new[] { new ContactPoint2D { normal = normal } }
             };
         }
 
