@@ -121,7 +121,7 @@ public class DrunkardsWalkTests
     }
 
     [Fact]
-    public void AsManyChestsAsCandidatesCompletesAndUsesThemUp()
+    public async Task AsManyChestsAsCandidatesCompletesAndUsesThemUp()
     {
         LevelDefinition definition = ChestLevel();
         int seed = 1;
@@ -133,9 +133,9 @@ public class DrunkardsWalkTests
         definition.chests.maxAmmoChestsToSpawn = (uint)candidates.Count;
         MiscMapInformation map = Map();
         Task<DrunkardsWalk> run = Task.Run(() => Generate(definition, seed, map));
-        Assert.True(run.Wait(5000));
+        Assert.Same(run, await Task.WhenAny(run, Task.Delay(5000)));
         Assert.Equal(candidates.OrderBy(c => c.x).ThenBy(c => c.y), ChestCells(map).OrderBy(c => c.x).ThenBy(c => c.y));
-        Assert.Empty(AmmoCandidates(run.Result));
+        Assert.Empty(AmmoCandidates(await run));
     }
 
     [Fact]
