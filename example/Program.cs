@@ -43,7 +43,6 @@ public static class Program
     {
         FrameLoop.Reset();
         UnityEngine.Random.InitState(seed);
-        LayerMask.NameToLayer("Entity");
         Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Dashing"), LayerMask.NameToLayer("Projectile"));
         Scenes.assets = new Assets();
         SceneManager.sceneLoaded += Scenes.OnSceneLoaded;

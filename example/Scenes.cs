@@ -55,7 +55,6 @@ public static class Scenes
 
     private static void BuildGameScene()
     {
-        int wallLayer = LayerMask.NameToLayer("Wall");
         var manager = Root("Header").AddComponent<GameManager>();
         manager.loadingTime = 2f;
         manager.allBuffs.AddRange(assets.buffs);
@@ -64,7 +63,7 @@ public static class Scenes
         GameObject grid = Root("Grid");
         var ground = Assets.Child(grid, "Ground").AddComponent<Tilemap>();
         GameObject walls = Assets.Child(grid, "Walls", "Wall");
-        walls.layer = wallLayer;
+        walls.layer = LayerMask.NameToLayer("Wall");
         var wallTilemap = walls.AddComponent<Tilemap>();
         walls.AddComponent<TilemapCollider2D>();
         var details = Assets.Child(grid, "Details").AddComponent<Tilemap>();
@@ -96,7 +95,7 @@ public static class Scenes
         Assets.Set(health, "iframeLength", 1f);
         var knockback = player.AddComponent<EntityKnockback>();
         Assets.Set(knockback, "knockbackInterval", 0.2f);
-        Assets.Set(knockback, "canCollideWith", (LayerMask)(1 << wallLayer));
+        Assets.Set(knockback, "canCollideWith", (LayerMask)LayerMask.GetMask("Wall"));
         var pause = player.AddComponent<PauseGame>();
         player.AddComponent<PlayerInventory>();
         var aiming = player.AddComponent<PlayerAimingAndShooting>();
@@ -109,7 +108,7 @@ public static class Scenes
         Assets.Set(aiming, "currentWeapon", weapon);
         Assets.Set(aiming, "_Reticle", reticle);
         Assets.Set(aiming, "_AimLineRenderer", Assets.Child(player, "AimLine").AddComponent<LineRenderer>());
-        Assets.Set(aiming, "aimCollisionMask", (LayerMask)(1 << wallLayer));
+        Assets.Set(aiming, "aimCollisionMask", (LayerMask)LayerMask.GetMask("Wall"));
 
         GameObject mainCamera = Assets.Child(player, "Main Camera", "MainCamera");
         mainCamera.transform.localPosition = new Vector3(0, 0, -10);
