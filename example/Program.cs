@@ -155,12 +155,11 @@ public static class Program
         {
             return status + " | timeScale " + Time.timeScale;
         }
-        Vector3 position = Scenes.player.transform.position;
         MiscMapInformation map = Scenes.levelGenerator.miscMapInformation;
         return status +
             " | map level " + GameManager.instance.currentMapLevel +
             " | " + (Scenes.levelGenerator.levelDefinition?.name ?? "no level yet") +
-            " | player (" + position.x.ToString("F2", CultureInfo.InvariantCulture) + ", " + position.y.ToString("F2", CultureInfo.InvariantCulture) + ")" +
+            " | player " + Point(Scenes.player.transform.position) +
             " health " + Assets.Get<float>(Scenes.player.GetComponent<EntityHealth>(), "currentHealth") +
             " | ammo " + Scenes.player.GetComponent<PlayerInventory>().assaultAmmo +
             " | enemies " + map.enemyParent.transform.childCount +
@@ -168,7 +167,15 @@ public static class Program
             " | timeScale " + Time.timeScale +
             " | console " + (Scenes.consoleCanvas.activeSelf ? "open" : "closed") +
             " | pause menu " + (Scenes.pauseCanvas.activeSelf ? "open" : "closed") +
-            " | buff screen " + (Scenes.buffCanvas.activeSelf ? "open" + Pointed() : "closed");
+            " | buff screen " + (Scenes.buffCanvas.activeSelf ? "open" + Pointed() : "closed") +
+            " | reticle " + Point(Scenes.reticle.transform.position) +
+            " | aim line " + (Scenes.aimLine.GetPosition(0) != Scenes.aimLine.GetPosition(1) ? "to " + Point(Scenes.aimLine.GetPosition(1)) : "off") +
+            " | loading screen " + (Scenes.loadingPanel.activeSelf ? "open" : "closed");
+    }
+
+    private static string Point(Vector3 position)
+    {
+        return "(" + position.x.ToString("F2", CultureInfo.InvariantCulture) + ", " + position.y.ToString("F2", CultureInfo.InvariantCulture) + ")";
     }
 
     /// <summary>

@@ -18,6 +18,9 @@ public static class Scenes
     public static GameObject consoleCanvas;
     public static GameObject pauseCanvas;
     public static GameObject buffCanvas;
+    public static GameObject reticle;
+    public static LineRenderer aimLine;
+    public static GameObject loadingPanel;
     public static LevelGenerator levelGenerator;
     private static readonly List<GameObject> roots = new List<GameObject>();
 
@@ -71,7 +74,7 @@ public static class Scenes
         GameObject chests = Root("Chests");
         var aStarPath = Root("A*").AddComponent<AstarPath>();
 
-        GameObject reticle = Root("Reticle");
+        reticle = Root("Reticle");
         GameObject crosshair = Assets.Child(reticle, "Crosshair");
         crosshair.AddComponent<SpriteRenderer>();
         GameObject cameraControls = Root("CameraControls");
@@ -107,8 +110,10 @@ public static class Scenes
         Assets.Set(aiming, "playerView", sprite.AddComponent<SpriteRenderer>());
         Assets.Set(aiming, "currentWeapon", weapon);
         Assets.Set(aiming, "_Reticle", reticle);
-        Assets.Set(aiming, "_AimLineRenderer", Assets.Child(player, "AimLine").AddComponent<LineRenderer>());
+        aimLine = Assets.Child(player, "AimLine").AddComponent<LineRenderer>();
+        Assets.Set(aiming, "_AimLineRenderer", aimLine);
         Assets.Set(aiming, "aimCollisionMask", (LayerMask)LayerMask.GetMask("Wall"));
+        Assets.Set(aiming, "needToAim", true);
 
         GameObject mainCamera = Assets.Child(player, "Main Camera", "MainCamera");
         mainCamera.transform.localPosition = new Vector3(0, 0, -10);
@@ -146,7 +151,7 @@ public static class Scenes
         mapInfo.mapBorderSize = 8;
 
         GameObject loading = Root("LoadingScreen");
-        GameObject loadingPanel = Assets.Child(loading, "LoadingPanel");
+        loadingPanel = Assets.Child(loading, "LoadingPanel");
         loadingPanel.SetActive(false);
         Assets.Get<List<GameObject>>(loading.AddComponent<LoadingScreen>(), "children").Add(loadingPanel);
 

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Chases the agro target through EntityMovement, and reports and removes the enemy when it dies.
+/// Chases the agro target through EntityMovement. When the enemy dies, stops its shooting, reports it
+/// and removes it.
 /// </summary>
 public class EnemyAI : MonoBehaviour
 {
@@ -36,8 +37,7 @@ public class EnemyAI : MonoBehaviour
     // EnemyDied counts the enemy parent's children, so it is told before the enemy leaves it.
     private void Die()
     {
-        DisableEnemyMovement();
-        GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        GetComponent<EnemyShooting>().DisableEnemyShooting();
         GameManager.instance.EnemyDied();
         Destroy(gameObject);
     }

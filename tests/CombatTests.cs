@@ -27,6 +27,7 @@ public class CombatTests
         Vector3 before = reticle.position;
         Play.Lines("look 3 6", "wait 0.5");
         Assert.True(reticle.position.y > before.y);
+        Assert.Contains(System.FormattableString.Invariant($"reticle ({reticle.position.x:F2}, {reticle.position.y:F2})"), Program.Status());
         Play.Lines("look 600 0", "wait 1");
         Assert.Equal(0.99f, Camera.main.WorldToViewportPoint(reticle.position).x, 3);
         Vector3 aim = (reticle.position - player).normalized;
@@ -45,7 +46,6 @@ public class CombatTests
         Arena(32);
         WallColumn(24, 20);
         var aiming = Scenes.player.GetComponent<PlayerAimingAndShooting>();
-        Assets.Set(aiming, "needToAim", true);
         int started = 0;
         int stopped = 0;
         aiming.events.OnStartAiming.AddListener(() => started++);
@@ -56,10 +56,11 @@ public class CombatTests
         Assert.Equal(1, started);
         Assert.Equal(new Vector3(24, 20.5f), line.GetPosition(1));
         Assert.Equal(player + new Vector3(0.35f, 0), line.GetPosition(0));
+        Assert.Contains("aim line to (24.00, 20.50)", Program.Status());
 
         Play.Lines("aim off");
         Assert.Equal(1, stopped);
-        Assert.Equal(line.GetPosition(0), line.GetPosition(1));
+        Assert.Contains("aim line off", Program.Status());
     }
 
     [Fact]
@@ -71,7 +72,9 @@ public class CombatTests
         int knocked = 0;
         enemy.GetComponent<EntityKnockback>().events.OnKnockBack.AddListener(() => knocked++);
         AimAt(enemy.transform.position);
-        Play.Lines("fire on", "wait 0.2", "fire off", "wait 0.3");
+        Play.Lines("fire on", "wait 0.2");
+        Assert.Equal(100u, inventory.assaultAmmo);
+        Play.Lines("aim on", "wait 0.2", "fire off", "wait 0.3");
         Assert.Equal(99u, inventory.assaultAmmo);
         Assert.Equal(2, Health(enemy));
         Assert.Equal(1, knocked);
@@ -95,7 +98,7 @@ public class CombatTests
         prefab.events.OnProjectileBounce.AddListener(() => bounces++);
         prefab.events.OnProjectileDecay.AddListener(() => decays++);
         AimAt(player + new Vector3(3, 3));
-        Play.Lines("fire on", "fire off", "wait 0.4");
+        Play.Lines("aim on", "fire on", "fire off", "wait 0.4");
         Projectile shot = Play.Component<Projectile>();
         Assert.Equal(1, bounces);
         Assert.True(shot.velocity.x < 0 && shot.velocity.y > 0);
@@ -148,7 +151,7 @@ public class CombatTests
         Tilemap details = Scenes.levelGenerator.GrabDetailTilemap();
         details.SetTile(new Vector3Int(24, 19, 0), Scenes.levelGenerator.levelDefinition.tileSetDefinition.tileMapper.details[0]);
         AimAt(player + new Vector3(6, 0));
-        Play.Lines("fire on", "fire off", "wait 0.5");
+        Play.Lines("aim on", "fire on", "fire off", "wait 0.5");
         var cleared = new Vector3Int(24, 20, 0);
         Assert.False(walls.HasTile(cleared));
         Assert.Equal(Scenes.levelGenerator.levelDefinition.tileSetDefinition.tileMapper.underWallTile, ground.GetTile(cleared));

@@ -36,6 +36,20 @@ public class EnemyTests
     }
 
     [Fact]
+    public void EnemyThatDiesWhenItsWeaponIsReadyFiresNoMore()
+    {
+        Arena(44);
+        GameObject enemy = Enemy(player + new Vector3(3, 0));
+        Lines("wait 0.2");
+        Projectile[] before = Object.FindObjectsOfType<Projectile>();
+        Assets.Set(enemy.GetComponentsInChildren<WeaponInterface>()[0], "lastShotTime", float.NegativeInfinity);
+        Log(() => enemy.GetComponent<EntityHealth>().DealDamage(100));
+        Lines("wait 0.02");
+        Assert.True(enemy == null);
+        Assert.Empty(Object.FindObjectsOfType<Projectile>().Except(before));
+    }
+
+    [Fact]
     public void LastEnemysDeathClearsTheLevelAndStartsTheNext()
     {
         Program.Boot(42);

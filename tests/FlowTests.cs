@@ -8,7 +8,7 @@ using static Play;
 /// </summary>
 public class FlowTests
 {
-    private static GameObject LoadingPanel() => Assets.Get<System.Collections.Generic.List<GameObject>>(Component<LoadingScreen>(), "children")[0];
+    private static bool LoadingScreenOpen() => Program.Status().Contains("loading screen open");
 
     private static bool CanShoot() => Assets.Get<bool>(Scenes.player.GetComponent<PlayerAimingAndShooting>(), "canAimAndShoot");
 
@@ -16,12 +16,12 @@ public class FlowTests
     public void NextLevelLoadsBehindTheLoadingScreenAndWrapsAround()
     {
         Program.Boot(51);
-        Lines("fire on", "fire off", "pause");
+        Lines("aim on", "fire on", "fire off", "pause");
         new GameObject("Body") { tag = "Dead Body" };
         Log(() => GameManager.instance.NextLevel());
         Assert.False(Scenes.pauseCanvas.activeSelf);
         Assert.Equal(1, Time.timeScale);
-        Assert.True(LoadingPanel().activeSelf);
+        Assert.True(LoadingScreenOpen());
         Assert.False(CanShoot());
         Assert.Equal(2, GameManager.instance.currentMapLevel);
         Lines("wait 0.1");
@@ -32,9 +32,9 @@ public class FlowTests
         Assert.Contains("Loaded: Level 2", Lines("wait 1.5"));
         Assert.Equal(Scenes.levelGenerator.miscMapInformation.levelStart.transform.position, Scenes.player.transform.position);
         Assert.True(CanShoot());
-        Assert.True(LoadingPanel().activeSelf);
+        Assert.True(LoadingScreenOpen());
         Lines("wait 0.5");
-        Assert.False(LoadingPanel().activeSelf);
+        Assert.False(LoadingScreenOpen());
 
         Log(() => GameManager.instance.NextLevel());
         Assert.Contains("Loaded: Level 1", Lines("wait 2"));
@@ -64,7 +64,7 @@ public class FlowTests
         GameManager.instance.currentMapLevel = 4;
         Lines("pause", "click Retry");
         Assert.Equal(1, GameManager.instance.currentMapLevel);
-        Assert.True(LoadingPanel().activeSelf);
+        Assert.True(LoadingScreenOpen());
         Assert.Contains("Loaded: Level 1", Lines("wait 2"));
         Assert.Equal("Level 1", Scenes.levelGenerator.levelDefinition.name);
     }
