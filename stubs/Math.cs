@@ -98,7 +98,6 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
@@ -128,8 +127,6 @@ namespace UnityEngine
         public static Vector3Int up => new Vector3Int(0, 1, 0);
 
         public static Vector3Int operator -(Vector3Int a, Vector3Int b) => new Vector3Int(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static bool operator ==(Vector3Int a, Vector3Int b) => a.Equals(b);
-        public static bool operator !=(Vector3Int a, Vector3Int b) => !a.Equals(b);
         public static implicit operator Vector3(Vector3Int v) => new Vector3(v.x, v.y, v.z);
 
         public bool Equals(Vector3Int other) => x == other.x && y == other.y && z == other.z;

@@ -54,8 +54,6 @@ namespace UnityEngine
                 .SelectMany(o => o.components).OfType<T>().Where(c => !c.destroyed).ToArray();
         }
 
-        public static GameObject Instantiate(GameObject original) => Serializer.Clone(original, null, null);
-
         public static GameObject Instantiate(GameObject original, Transform parent) =>
             Serializer.Clone(original, parent, null);
 

@@ -20,6 +20,5 @@ namespace AK.Wwise
     [Serializable]
     public class RTPC
     {
-        public string Name = "";
     }
 }

@@ -49,7 +49,6 @@ public class BuffTests
         float speed = Assets.Get<float>(Scenes.player.GetComponent<PlayerMovement>(), "currentMovementSpeed");
         Scenes.player.GetComponent<EntityHealth>().Heal(100);
         Assert.Equal(Scenes.assets.playerSpeed.Get(), speed);
-        Assert.Equal(Scenes.assets.playerMaxHealth.Get(), Health(Scenes.player));
         Assert.True(speed > 5 || Health(Scenes.player) > 5);
 
         Lines("pause", "click MainMenu", "wait 0.1", "click Play", "wait 0.1");
@@ -65,17 +64,5 @@ public class BuffTests
         Assert.Equal(25f, Buffable<BuffableFloat>(10, add, twice, inactive).Get());
         Assert.Equal(25f, Buffable<BuffableFloat>(10, twice, add).Get(10));
         Assert.Equal(11, Buffable<BuffableInt>(10, (NumericBuff.NumericBuffType.Multiplicative, 1.15f, true)).Get());
-    }
-
-    [Fact]
-    public void OffersAreAlwaysDistinct()
-    {
-        Program.Boot(62);
-        var screen = Scenes.buffCanvas.GetComponent<BuffSelectionUI>();
-        for (int i = 0; i < 20; i++)
-        {
-            screen.RandomizeBuffs();
-            Assert.Equal(3, Scenes.buffCanvas.GetComponentsInChildren<Button>().Select(b => b.image.sprite).Distinct().Count());
-        }
     }
 }

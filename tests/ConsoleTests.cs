@@ -33,11 +33,10 @@ public class ConsoleTests
     {
         Program.Boot(11);
         GameObject crosshair = Assets.Get<GameObject>(Play.Component<PauseGame>(), "crosshair");
-        var aiming = Play.Component<PlayerAimingAndShooting>();
-        Play.Lines("console");
+        Play.Lines("console", "aim on", "fire on");
         Assert.True(Scenes.consoleCanvas.activeSelf);
         Assert.Equal(0, Time.timeScale);
-        Assert.False(Assets.Get<bool>(aiming, "canAimAndShoot"));
+        Assert.Equal(0, Play.PlayerShots());
         Assert.True(Play.Component<TMPro.TMP_InputField>().isFocused);
         Assert.False(crosshair.activeSelf);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
@@ -47,10 +46,13 @@ public class ConsoleTests
         Assert.Equal(Scenes.levelGenerator.miscMapInformation.levelStart.transform.position, Scenes.player.transform.position);
         Assert.False(Scenes.consoleCanvas.activeSelf);
         Assert.Equal(1, Time.timeScale);
-        Assert.True(Assets.Get<bool>(aiming, "canAimAndShoot"));
+        Assert.True(Play.PlayerShots() > 0);
         Assert.True(crosshair.activeSelf);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
         Assert.Equal("", Assets.Get<TMPro.TMP_InputField>(Play.Component<DeveloperConsoleBehaviour>(), "inputField").text);
+
+        Play.Lines("pause", "console", "console");
+        Assert.Equal(0, Time.timeScale);
     }
 
     [Fact]

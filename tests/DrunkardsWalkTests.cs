@@ -12,6 +12,7 @@ public class DrunkardsWalkTests
 {
     private const int Size = 48;
     private const int Border = 6;
+    private const float Distance = 8;
 
     private static LevelDefinition Definition(LevelDefinition.FloorPlacementCounterType type, int floors, float percent)
     {
@@ -81,75 +82,107 @@ public class DrunkardsWalkTests
         Assert.InRange(Floors(walk), target, target * 3 / 2);
     }
 
-    private static LevelDefinition ChestLevel()
+    /// <summary>
+    /// A level that rolls each chest kind for every slot it has, with chests kept Distance cells from
+    /// the start, so candidates near it are rejected.
+    /// </summary>
+    private static LevelDefinition ChestLevel(uint ammo, uint weapon, uint large)
     {
         LevelDefinition definition = Definition(LevelDefinition.FloorPlacementCounterType.BY_FLOORCOUNT, 300, 0);
-        definition.chests.maxAmmoChestsToSpawn = 1;
+        definition.chests.chestDistanceFromPlayer = Distance;
+        definition.chests.maxAmmoChestsToSpawn = ammo;
+        definition.chests.maxWeaponChestsToSpawn = weapon;
+        definition.chests.maxLargeWeaponChestsToSpawn = large;
+        definition.chestChances = new LevelDefinition.ChestChances { ammoChestChance = 1, weaponChestChance = 1, largeWeaponChestChance = 1 };
         return definition;
     }
 
-    private static List<Vector2> AmmoCandidates(DrunkardsWalk walk) => new List<Vector2>(Assets.Get<List<Vector2>>(walk, "ammoChestSpawns"));
+    private static List<Vector2> Candidates(DrunkardsWalk walk, string list) => new List<Vector2>(Assets.Get<List<Vector2>>(walk, list));
+
+    private static bool Far(DrunkardsWalk walk, Vector2 cell) =>
+        ((Vector2)Assets.Get<Vector3>(walk, "playerStartPoint") - cell - new Vector2(0.5f, 0.5f)).magnitude >= Distance;
 
     private static Vector2[] ChestCells(MiscMapInformation map) =>
-        map.chestParent.transform.Cast<Transform>().Select(t => (Vector2)t.position - new Vector2(0.5f, 0.5f)).ToArray();
+        map.chestParent.transform.Cast<Transform>().Select(t => (Vector2)t.position - new Vector2(0.5f, 0.5f)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
 
     /// <summary>
-    /// The ammo chest candidates a seed gives: with no chest rolled, none is drawn or removed, and
+    /// The generation a seed gives with no chest rolled: no candidate is drawn or removed, and
     /// Random runs the same until chests are placed.
     /// </summary>
-    private static List<Vector2> CandidatesOf(LevelDefinition definition, int seed)
+    private static DrunkardsWalk CandidatesOf(LevelDefinition definition, int seed)
     {
-        definition.chestChances.ammoChestChance = 0;
-        List<Vector2> candidates = AmmoCandidates(Generate(definition, seed));
-        definition.chestChances.ammoChestChance = 1;
-        return candidates;
+        LevelDefinition.ChestChances chances = definition.chestChances;
+        definition.chestChances = new LevelDefinition.ChestChances();
+        DrunkardsWalk walk = Generate(definition, seed);
+        definition.chestChances = chances;
+        return walk;
     }
 
-    [Fact]
-    public void TheLastCandidateCanBePicked()
+    [Theory]
+    [InlineData(1u, 0u, 0u, "ammoChestSpawns")]
+    [InlineData(0u, 1u, 0u, "weaponChestSpawns")]
+    [InlineData(0u, 0u, 1u, "weaponChestSpawns")]
+    public void TheLastCandidateCanBePicked(uint ammo, uint weapon, uint large, string list)
     {
-        LevelDefinition definition = ChestLevel();
+        LevelDefinition definition = ChestLevel(ammo, weapon, large);
         bool lastPicked = false;
         for (int seed = 1; seed <= 40 && !lastPicked; seed++)
         {
-            List<Vector2> candidates = CandidatesOf(definition, seed);
-            MiscMapInformation map = Map();
-            Generate(definition, seed, map);
-            lastPicked = candidates.Count > 1 && ChestCells(map).Single() == candidates[candidates.Count - 1];
+            DrunkardsWalk walk = CandidatesOf(definition, seed);
+            List<Vector2> candidates = Candidates(walk, list);
+            // Another far candidate could take the chest first, and the last cell is listed once,
+            // so only a draw of the last index places it there.
+            Vector2 last = candidates.LastOrDefault();
+            if (candidates.Count(c => Far(walk, c)) > 1 && Far(walk, last) && candidates.IndexOf(last) == candidates.Count - 1)
+            {
+                MiscMapInformation map = Map();
+                Generate(definition, seed, map);
+                lastPicked = ChestCells(map).Single() == last;
+            }
         }
         Assert.True(lastPicked);
     }
 
-    [Fact]
-    public async Task AsManyChestsAsCandidatesCompletesAndUsesThemUp()
+    [Theory]
+    [InlineData(1u, 0u, 0u, "ammoChestSpawns")]
+    [InlineData(0u, 1u, 0u, "weaponChestSpawns")]
+    [InlineData(0u, 0u, 1u, "weaponChestSpawns")]
+    public async Task AsManyChestsAsFarCandidatesUsesThemUpAndDropsTheNearOnesDrawn(uint ammo, uint weapon, uint large, string list)
     {
-        LevelDefinition definition = ChestLevel();
-        int seed = 1;
-        List<Vector2> candidates = CandidatesOf(definition, seed);
-        while (candidates.Count < 2 || candidates.Distinct().Count() != candidates.Count)
+        LevelDefinition definition = ChestLevel(0, 0, 0);
+        int seed = 0;
+        DrunkardsWalk walk;
+        List<Vector2> candidates;
+        do
         {
-            candidates = CandidatesOf(definition, ++seed);
+            walk = CandidatesOf(definition, ++seed);
+            candidates = Candidates(walk, list);
         }
-        definition.chests.maxAmmoChestsToSpawn = (uint)candidates.Count;
+        while (candidates.Distinct().Count() != candidates.Count || !candidates.Any(c => Far(walk, c)) || candidates.All(c => Far(walk, c)));
+        Vector2[] far = candidates.Where(c => Far(walk, c)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
+        uint count = (uint)far.Length;
+        definition = ChestLevel(ammo * count, weapon * count, large * count);
         MiscMapInformation map = Map();
         Task<DrunkardsWalk> run = Task.Run(() => Generate(definition, seed, map));
         Assert.Same(run, await Task.WhenAny(run, Task.Delay(5000)));
-        Assert.Equal(candidates.OrderBy(c => c.x).ThenBy(c => c.y), ChestCells(map).OrderBy(c => c.x).ThenBy(c => c.y));
-        Assert.Empty(AmmoCandidates(await run));
+        Assert.Equal(far, ChestCells(map));
+        List<Vector2> left = Candidates(await run, list);
+        Assert.All(left, c => Assert.False(Far(walk, c)));
+        // Some near candidates were drawn, rejected and left the list.
+        Assert.True(left.Count < candidates.Count - far.Length);
     }
 
     [Fact]
     public void SecondGenerationPlacesChestsOnItsOwnCandidatesOnly()
     {
-        LevelDefinition definition = ChestLevel();
-        definition.chests.maxAmmoChestsToSpawn = 2;
-        definition.chestChances.ammoChestChance = 0;
-        DrunkardsWalk walk = Generate(definition, 7);
-        List<Vector2> second = CandidatesOf(definition, 8);
+        LevelDefinition definition = ChestLevel(2, 0, 0);
+        DrunkardsWalk walk = CandidatesOf(definition, 7);
+        DrunkardsWalk second = CandidatesOf(definition, 8);
         MiscMapInformation map = Map();
         Generate(definition, 8, map, walk);
-        Assert.All(ChestCells(map), cell => Assert.Contains(cell, second));
-        Assert.Empty(AmmoCandidates(walk).Except(second));
+        Assert.All(ChestCells(map), cell => Assert.Contains(cell, Candidates(second, "ammoChestSpawns")));
+        Assert.Empty(Candidates(walk, "ammoChestSpawns").Except(Candidates(second, "ammoChestSpawns")));
+        Assert.Empty(Candidates(walk, "weaponChestSpawns").Except(Candidates(second, "weaponChestSpawns")));
     }
 
     [Fact]

@@ -27,7 +27,7 @@ public class EnemyTests
         Lines("wait 0.3");
         Assert.True(seen.GetComponent<Rigidbody2D>().velocity.x < 0);
         Assert.Equal(Vector2.zero, hidden.GetComponent<Rigidbody2D>().velocity);
-        Assert.False(Assets.Get<bool>(hidden.GetComponentsInChildren<AgroTrigger>()[0], "enemyAgroed"));
+        Assert.DoesNotContain(Object.FindObjectsOfType<Projectile>(), p => p.parent == hidden.transform);
 
         Scenes.player.transform.position = player + new Vector3(30, 0);
         Lines("wait 0.5");
@@ -55,11 +55,12 @@ public class EnemyTests
         Program.Boot(42);
         Transform enemies = Scenes.levelGenerator.miscMapInformation.enemyParent.transform;
         string log = "";
-        while (enemies.childCount > 0)
+        for (int hits = 0; hits < 20 && enemies.childCount > 0; hits++)
         {
             EntityHealth health = enemies.GetChild(0).GetComponent<EntityHealth>();
             log += Log(() => health.DealDamage(100)) + Lines("wait 0.3");
         }
+        Assert.Equal(0, enemies.childCount);
         Assert.Contains("One Enemy Remains", log);
         Assert.Contains("Wwise event Play_OneEnemyLeft posted on Header", log);
         Assert.Contains("Level Cleared", log);

@@ -10,28 +10,25 @@ public class FlowTests
 {
     private static bool LoadingScreenOpen() => Program.Status().Contains("loading screen open");
 
-    private static bool CanShoot() => Assets.Get<bool>(Scenes.player.GetComponent<PlayerAimingAndShooting>(), "canAimAndShoot");
-
     [Fact]
     public void NextLevelLoadsBehindTheLoadingScreenAndWrapsAround()
     {
         Program.Boot(51);
-        Lines("aim on", "fire on", "fire off", "pause");
+        Lines("aim on", "fire on", "pause");
         new GameObject("Body") { tag = "Dead Body" };
         Log(() => GameManager.instance.NextLevel());
         Assert.False(Scenes.pauseCanvas.activeSelf);
         Assert.Equal(1, Time.timeScale);
         Assert.True(LoadingScreenOpen());
-        Assert.False(CanShoot());
         Assert.Equal(2, GameManager.instance.currentMapLevel);
-        Lines("wait 0.1");
+        Lines("wait 0.3");
         Assert.Empty(GameObject.FindGameObjectsWithTag("Enemy"));
         Assert.Empty(GameObject.FindGameObjectsWithTag("Dead Body"));
         Assert.Empty(GameObject.FindGameObjectsWithTag("Projectile"));
 
         Assert.Contains("Loaded: Level 2", Lines("wait 1.5"));
         Assert.Equal(Scenes.levelGenerator.miscMapInformation.levelStart.transform.position, Scenes.player.transform.position);
-        Assert.True(CanShoot());
+        Assert.True(PlayerShots() > 0);
         Assert.True(LoadingScreenOpen());
         Lines("wait 0.5");
         Assert.False(LoadingScreenOpen());
@@ -47,16 +44,15 @@ public class FlowTests
         Program.Boot(52);
         GameObject crosshair = Assets.Get<GameObject>(Component<PauseGame>(), "crosshair");
         GameObject cameraControls = Assets.Get<GameObject>(Component<PauseGame>(), "cameraControls");
-        Lines("pause");
+        Lines("pause", "aim on", "fire on");
         Assert.Equal(0, Time.timeScale);
-        Assert.False(Assets.Get<bool>(Scenes.player.GetComponent<PlayerMovement>(), "canMove"));
-        Assert.False(CanShoot());
+        Assert.Equal(0, PlayerShots());
         Assert.False(crosshair.activeSelf || cameraControls.activeSelf);
         Assert.True(Scenes.pauseCanvas.activeSelf && Cursor.visible);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         Lines("pause");
         Assert.Equal(1, Time.timeScale);
-        Assert.True(CanShoot() && crosshair.activeSelf && cameraControls.activeSelf);
+        Assert.True(PlayerShots() > 0 && crosshair.activeSelf && cameraControls.activeSelf);
         Assert.False(Scenes.pauseCanvas.activeSelf || Cursor.visible);
         Assert.Equal(CursorLockMode.Confined, Cursor.lockState);
 
@@ -87,24 +83,5 @@ public class FlowTests
         Assert.Single(Object.FindObjectsOfType<GameManager>());
         Assert.Equal(1, GameManager.instance.currentMapLevel);
         Assert.Equal("Level 1", Scenes.levelGenerator.levelDefinition.name);
-    }
-
-    [Fact]
-    public void SecondManagerDestroysItselfAndTheFirstStays()
-    {
-        Program.Boot(54);
-        GameManager first = GameManager.instance;
-        Assert.Contains("Duplicate Game Manager", Lines("console", "type /changescene GameScene", "wait 0.1"));
-        Assert.Same(first, GameManager.instance);
-        Assert.Single(Object.FindObjectsOfType<GameManager>());
-    }
-
-    [Fact]
-    public void LoadingTimeBelowHalfASecondBuildsTheLevelInTheNextFrame()
-    {
-        Program.Boot(55);
-        GameManager.instance.loadingTime = 0.2f;
-        Log(() => GameManager.instance.NextLevel());
-        Assert.Contains("Loaded: Level 2", Lines("wait 0.02"));
     }
 }

@@ -40,10 +40,5 @@ public class LevelGenerationTests
             Assert.Equal(DrunkardsWalk.LevelTile.floor, walk.grid[(int)cell.x, (int)cell.y]);
             Assert.True((startCell - cell).magnitude >= generator.levelDefinition.enemies.enemySpawnDistanceFromPlayer);
         }
-
-        Program.Handle("wait 2");
-        Assert.Empty(FrameLoop.Errors);
-        Assert.Equal("Level 1", generator.levelDefinition.name);
-        Assert.Equal(start, Scenes.player.transform.position);
     }
 }

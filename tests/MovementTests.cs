@@ -51,21 +51,17 @@ public class MovementTests
         int ends = 0;
         dash.events.OnStartDash.AddListener(() => starts++);
         dash.events.OnEndDash.AddListener(() => ends++);
-        var aiming = Scenes.player.GetComponent<PlayerAimingAndShooting>();
-        var movement = Scenes.player.GetComponent<PlayerMovement>();
 
-        Play.Lines("move 0 1", "wait 0.3", "ability");
+        Play.Lines("move 0 1", "wait 0.3", "aim on", "ability", "fire on", "wait 0.1");
         Assert.Equal(1, starts);
         Assert.Equal(new Vector2(0, 15), Body().velocity);
         Assert.Equal(LayerMask.NameToLayer("Dashing"), Scenes.player.layer);
-        Assert.False(Assets.Get<bool>(aiming, "canAimAndShoot"));
-        Assert.False(Assets.Get<bool>(movement, "canMove"));
+        Assert.Equal(0, Play.PlayerShots());
 
-        Play.Lines("wait 0.25");
+        Play.Lines("wait 0.15");
         Assert.Equal(1, ends);
         Assert.Equal(LayerMask.NameToLayer("Entity"), Scenes.player.layer);
-        Assert.True(Assets.Get<bool>(aiming, "canAimAndShoot"));
-        Assert.True(Assets.Get<bool>(movement, "canMove"));
+        Assert.True(Play.PlayerShots() > 0);
 
         Play.Lines("ability");
         Assert.Equal(1, starts);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 using Xunit;
@@ -39,6 +40,11 @@ public static class Play
         Assert.Empty(FrameLoop.Errors);
         return log.ToString();
     }
+
+    /// <summary>
+    /// The player's projectiles in flight.
+    /// </summary>
+    public static int PlayerShots() => UnityEngine.Object.FindObjectsOfType<Projectile>().Count(p => p.parent == Scenes.player.transform);
 
     /// <summary>
     /// The wall tilemap, and where the player stands, in the arena.
