@@ -12,7 +12,7 @@ public class CombatTests
 {
     private static void AimAt(Vector3 point)
     {
-        Assets.Get<GameObject>(Scenes.player.GetComponent<PlayerAimingAndShooting>(), "_Reticle").transform.position = point;
+        Scenes.reticle.transform.position = point;
     }
 
     [Fact]
@@ -20,7 +20,7 @@ public class CombatTests
     {
         Arena(31);
         var aiming = Scenes.player.GetComponent<PlayerAimingAndShooting>();
-        Transform reticle = Assets.Get<GameObject>(aiming, "_Reticle").transform;
+        Transform reticle = Scenes.reticle.transform;
         GameObject weapon = Assets.Get<GameObject>(aiming, "currentWeapon");
         SpriteRenderer view = Assets.Get<SpriteRenderer>(aiming, "playerView");
         Play.Lines("look 0 0");
@@ -50,7 +50,7 @@ public class CombatTests
         int stopped = 0;
         aiming.events.OnStartAiming.AddListener(() => started++);
         aiming.events.OnStopAiming.AddListener(() => stopped++);
-        LineRenderer line = Assets.Get<LineRenderer>(aiming, "_AimLineRenderer");
+        LineRenderer line = Scenes.aimLine;
         AimAt(player + new Vector3(6, 0));
         Play.Lines("aim on", "wait 0.1");
         Assert.Equal(1, started);
