@@ -303,8 +303,8 @@ public class DrunkardsWalk
     private void PlaceFloor(int walkerX, int walkerY, ref int floorTileCount)
     {
         // Only newly converted cells are counted, so re-walking a floor cell does not advance the
-        // fill target. A playerStart cell gets overwritten to floor and is counted again.
-        if (grid[walkerX, walkerY] != LevelTile.floor)
+        // fill target. playerStart cells, already counted, stay as they are.
+        if (grid[walkerX, walkerY] == LevelTile.empty)
         {
             grid[walkerX, walkerY] = LevelTile.floor;
             floorTileCount += 1;
@@ -478,20 +478,18 @@ public class DrunkardsWalk
                         {
                             //A non-wall tile lies within reach, so a free-standing random wall goes here.
                             GameObject wall = tilesAndTileMaps.basicWallPrefab;
-                            // This sets the sprite on the shared prefab asset itself, not on the
-                            // instance. Every later instance, and the asset, sees the change.
-                            wall.GetComponent<SpriteRenderer>().sprite = levelDef.tileSetDefinition.tileMapper.underWallTile.sprite;
                             // The +0.5 offset centres the object on the tile cell.
                             Vector3 newWallPosition = new Vector3(x+.5f, y+.5f, 0);
-                            PlaceWall(wall, newWallPosition);
+                            // The sprite is set on the placed instance, so the shared prefab asset
+                            // keeps its own.
+                            PlaceWall(wall, newWallPosition).GetComponent<SpriteRenderer>().sprite = levelDef.tileSetDefinition.tileMapper.underWallTile.sprite;
                             tilesAndTileMaps.wallTileMap.SetTile(thisPlacement, levelDef.tileSetDefinition.tileMapper.basicRandomWall);
                             if (PointWithinLevelBounds(x, y - 1))
                             {
-                                if (grid[x, y - 1] != LevelTile.wall)
+                                if (tilesAndTileMaps.detailTileMap != null && grid[x, y - 1] != LevelTile.wall)
                                 {
                                     // Draws a shadow on the cell directly below the wall when that
-                                    // cell is not wall. Here detailTileMap is used without the
-                                    // null check done for floors.
+                                    // cell is not wall and the level has a detail tilemap.
                                     tilesAndTileMaps.detailTileMap.SetTile(new Vector3Int(x, y - 1, 0), levelDef.tileSetDefinition.tileMapper.wallShadows[0]);
                                 }
                             }
@@ -520,13 +518,14 @@ public class DrunkardsWalk
         }
     }
 
-    private void PlaceWall(GameObject wallPrefab, Vector3 position)
+    private GameObject PlaceWall(GameObject wallPrefab, Vector3 position)
     {
         // Instances are parented under the wall tilemap's transform, then moved to their world
         // position.
         var thisWall = UnityEngine.Object.Instantiate(wallPrefab, tilesAndTileMaps.wallTileMap.transform);
         thisWall.name = "Wall " + position;
         thisWall.transform.position = position;
+        return thisWall;
     }
 
     //Creates a random U, D, R, or L vector2 to manipulate a walker.
@@ -635,16 +634,15 @@ public class DrunkardsWalk
         bool validPlacement = false;
         Vector2 randomPos;
         int attempts = 0;
-        // Each outer pass retries until one chest is placed. A rejected candidate leaves its list,
-        // and a list that runs out makes the index throw.
-        while (chestDictionary["Ammo Chest"] > 0)
+        // Each outer pass retries until one chest is placed. A rejected or already used candidate
+        // leaves its list, and a list that runs out ends that kind's chests.
+        while (chestDictionary["Ammo Chest"] > 0 && ammoChestSpawns.Count > 0)
         {
             validPlacement = false;
             do
             {
                 var toSpawn = level.chestPrefabs.ammoChest;
-                // The int Range upper bound is exclusive, so every list entry can be picked. An
-                // empty list makes Range return 0 and the index throws.
+                // The int Range upper bound is exclusive, so every list entry can be picked.
                 Vector2 spawnPoint = ammoChestSpawns[UnityEngine.Random.Range(0, ammoChestSpawns.Count)];
                 var checkedVector3 = new Vector3(spawnPoint.x + 0.5f, spawnPoint.y + 0.5f, 0);
                 if (ValidPlacement(checkedVector3, 0, LevelTile.floor) &&
@@ -659,16 +657,20 @@ public class DrunkardsWalk
                         ammoChestSpawns.Remove(spawnPoint);
                         chestSpawnsSpawned.Add(checkedVector3);
                     }
+                    else
+                    {
+                        ammoChestSpawns.Remove(spawnPoint);
+                    }
                 }
                 else
                 {
                     ammoChestSpawns.Remove(spawnPoint);
                 }
-            } while (validPlacement == false);
+            } while (validPlacement == false && ammoChestSpawns.Count > 0);
         }
 
         // Loop and spawn in our weapon chests
-        while (chestDictionary["Weapon Chest"] > 0)
+        while (chestDictionary["Weapon Chest"] > 0 && weaponChestSpawns.Count > 0)
         {
             validPlacement = false;
             do
@@ -687,16 +689,20 @@ public class DrunkardsWalk
                         weaponChestSpawns.Remove(spawnPoint);
                         chestSpawnsSpawned.Add(checkedVector3);
                     }
+                    else
+                    {
+                        weaponChestSpawns.Remove(spawnPoint);
+                    }
                 }
                 else
                 {
                     weaponChestSpawns.Remove(spawnPoint);
                 }
-            } while (validPlacement == false);
+            } while (validPlacement == false && weaponChestSpawns.Count > 0);
         }
 
         // Loop and spawn in our large weapon chests
-        while (chestDictionary["Large Weapon Chest"] > 0)
+        while (chestDictionary["Large Weapon Chest"] > 0 && weaponChestSpawns.Count > 0)
         {
             validPlacement = false;
             do
@@ -716,12 +722,16 @@ public class DrunkardsWalk
                         weaponChestSpawns.Remove(spawnPoint);
                         chestSpawnsSpawned.Add(checkedVector3);
                     }
+                    else
+                    {
+                        weaponChestSpawns.Remove(spawnPoint);
+                    }
                 }
                 else
                 {
                     weaponChestSpawns.Remove(spawnPoint);
                 }
-            } while (validPlacement == false);
+            } while (validPlacement == false && weaponChestSpawns.Count > 0);
         }
 
         // Loop and spawn in our XPCanisters
@@ -752,7 +762,11 @@ public class DrunkardsWalk
             if (!chestSpawnsSpawned.Contains(checkedVector3))
             {
                 var toSpawn = level.chestPrefabs.XPCanister;
-                SpawnAChest(checkedVector3, toSpawn);
+                // A canister whose 1000 attempts all failed is not placed.
+                if (validPlacement)
+                {
+                    SpawnAChest(checkedVector3, toSpawn);
+                }
                 chestDictionary["XP Canister"]--;
                 chestSpawnsSpawned.Add(checkedVector3);
             }
@@ -913,6 +927,11 @@ public class DrunkardsWalk
 
                 attempts++;
             } while (validPlacement == false && attempts < 500);
+            // An enemy whose 500 attempts all failed is not placed.
+            if (!validPlacement)
+            {
+                continue;
+            }
 
             var checkedVector3 = new Vector3(randomPos.x + 0.5f, randomPos.y + 0.5f, 0);
             // Small enemies are placed first, then medium, then large. The dictionary totals add

@@ -63,8 +63,9 @@ public class Explode : MonoBehaviour
                         tilesAndTileMaps.wallTileMap.SetTile(tTileVec, null);
                         tilesAndTileMaps.groundTileMap.SetTile(tTileVec, levelgen.levelDefinition.tileSetDefinition.tileMapper.underWallTile);
 
-                        // The detail tile one cell below the destroyed wall is cleared too.
-                        if (tilesAndTileMaps.detailTileMap.GetTile(tTileVec - Vector3Int.up) != null)
+                        // The detail tile one cell below the destroyed wall is cleared too, where
+                        // the level has a detail tilemap.
+                        if (tilesAndTileMaps.detailTileMap != null && tilesAndTileMaps.detailTileMap.GetTile(tTileVec - Vector3Int.up) != null)
                         {
                             tilesAndTileMaps.detailTileMap.SetTile(tTileVec - Vector3Int.up, null);
                         }

@@ -84,7 +84,7 @@ public class GameManager : MonoBehaviour
     }
     private void OnDestroy()
     {
-        if (instance == gameObject)
+        if (instance == this)
         {
             instance = null;
         }

@@ -119,6 +119,7 @@ public class LevelGenerator : MonoBehaviour
             levelDefinition = levelSet[level - 1];
             Debug.LogWarning("Loaded: " + levelDefinition.name);
             drunkardsWalk.StartMapGeneration(mapTilesAndTileMaps, miscMapInformation, levelDefinition);
+            miscMapInformation.aStarPath.Scan();
             FindObjectOfType<MovePlayerOnAwake>().Move();
         }
     }

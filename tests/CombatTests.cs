@@ -142,20 +142,27 @@ public class CombatTests
         Assert.True(angled == null);
     }
 
-    [Fact]
-    public void HeadOnShotExplodesAndClearsTheBasicWallsInItsRadius()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void HeadOnShotExplodesAndClearsTheBasicWallsInItsRadius(bool withDetails)
     {
         Arena(36);
         WallColumn(24, 20);
         Tilemap ground = Scenes.levelGenerator.GrabGroundTilemap();
         Tilemap details = Scenes.levelGenerator.GrabDetailTilemap();
         details.SetTile(new Vector3Int(24, 19, 0), Scenes.levelGenerator.levelDefinition.tileSetDefinition.tileMapper.details[0]);
+        if (!withDetails)
+        {
+            // A level with no detail tilemap.
+            Assets.Get<MapGenerationTileInfo>(Scenes.levelGenerator, "mapTilesAndTileMaps").detailTileMap = null;
+        }
         AimAt(player + new Vector3(6, 0));
         Play.Lines("aim on", "fire on", "fire off", "wait 0.5");
         var cleared = new Vector3Int(24, 20, 0);
         Assert.False(walls.HasTile(cleared));
         Assert.Equal(Scenes.levelGenerator.levelDefinition.tileSetDefinition.tileMapper.underWallTile, ground.GetTile(cleared));
-        Assert.Null(details.GetTile(new Vector3Int(24, 19, 0)));
+        Assert.Equal(withDetails, details.GetTile(new Vector3Int(24, 19, 0)) == null);
         Assert.True(walls.HasTile(new Vector3Int(24, 23, 0)));
         Assert.Equal(4, walls.transform.childCount);
     }

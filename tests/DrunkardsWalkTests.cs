@@ -36,7 +36,7 @@ public class DrunkardsWalkTests
         mapBorderSize = Border
     };
 
-    private static DrunkardsWalk Generate(LevelDefinition definition, int seed, MiscMapInformation map = null, DrunkardsWalk walk = null)
+    private static DrunkardsWalk Generate(LevelDefinition definition, int seed, MiscMapInformation map = null, DrunkardsWalk walk = null, bool details = true)
     {
         Random.InitState(seed);
         var tiles = new MapGenerationTileInfo
@@ -45,7 +45,7 @@ public class DrunkardsWalkTests
             oobWallPrefab = Scenes.assets.oobWall,
             groundTileMap = new GameObject("Ground").AddComponent<Tilemap>(),
             wallTileMap = new GameObject("Walls").AddComponent<Tilemap>(),
-            detailTileMap = new GameObject("Details").AddComponent<Tilemap>()
+            detailTileMap = details ? new GameObject("Details").AddComponent<Tilemap>() : null
         };
         walk = walk ?? new DrunkardsWalk();
         walk.StartMapGeneration(tiles, map ?? Map(), definition);
@@ -71,6 +71,14 @@ public class DrunkardsWalkTests
                 }
             }
         }
+    }
+
+    [Fact]
+    public void ALevelWithoutADetailTilemapIsBuiltToTheEnd()
+    {
+        MiscMapInformation map = Map();
+        Generate(ChestLevel(1, 0, 0), 3, map, details: false);
+        Assert.Equal(1, map.chestParent.transform.childCount);
     }
 
     [Theory]
@@ -143,33 +151,64 @@ public class DrunkardsWalkTests
         Assert.True(lastPicked);
     }
 
+    /// <summary>
+    /// The first seed whose candidate list has near and far cells and passes the check, with its
+    /// candidates and their far cells, each once.
+    /// </summary>
+    private static (int seed, List<Vector2> candidates, Vector2[] far) Seed(string list, System.Func<List<Vector2>, List<Vector2>, bool> wanted)
+    {
+        int seed = 0;
+        DrunkardsWalk walk;
+        List<Vector2> candidates;
+        List<Vector2> far;
+        do
+        {
+            walk = CandidatesOf(ChestLevel(0, 0, 0), ++seed);
+            candidates = Candidates(walk, list);
+            far = candidates.Where(c => Far(walk, c)).ToList();
+        }
+        while (far.Count == 0 || far.Count == candidates.Count || !wanted(candidates, far));
+        return (seed, candidates, far.Distinct().OrderBy(c => c.x).ThenBy(c => c.y).ToArray());
+    }
+
+    /// <summary>
+    /// Generates the seed with count chests of the kind; generation must end within 5 seconds.
+    /// </summary>
+    private static async Task<(DrunkardsWalk walk, MiscMapInformation map)> ChestsOf(uint ammo, uint weapon, uint large, uint count, int seed)
+    {
+        LevelDefinition definition = ChestLevel(ammo * count, weapon * count, large * count);
+        MiscMapInformation map = Map();
+        Task<DrunkardsWalk> run = Task.Run(() => Generate(definition, seed, map));
+        Assert.Same(run, await Task.WhenAny(run, Task.Delay(5000)));
+        return (await run, map);
+    }
+
     [Theory]
     [InlineData(1u, 0u, 0u, "ammoChestSpawns")]
     [InlineData(0u, 1u, 0u, "weaponChestSpawns")]
     [InlineData(0u, 0u, 1u, "weaponChestSpawns")]
     public async Task AsManyChestsAsFarCandidatesUsesThemUpAndDropsTheNearOnesDrawn(uint ammo, uint weapon, uint large, string list)
     {
-        LevelDefinition definition = ChestLevel(0, 0, 0);
-        int seed = 0;
-        DrunkardsWalk walk;
-        List<Vector2> candidates;
-        do
-        {
-            walk = CandidatesOf(definition, ++seed);
-            candidates = Candidates(walk, list);
-        }
-        while (candidates.Distinct().Count() != candidates.Count || !candidates.Any(c => Far(walk, c)) || candidates.All(c => Far(walk, c)));
-        Vector2[] far = candidates.Where(c => Far(walk, c)).OrderBy(c => c.x).ThenBy(c => c.y).ToArray();
-        uint count = (uint)far.Length;
-        definition = ChestLevel(ammo * count, weapon * count, large * count);
-        MiscMapInformation map = Map();
-        Task<DrunkardsWalk> run = Task.Run(() => Generate(definition, seed, map));
-        Assert.Same(run, await Task.WhenAny(run, Task.Delay(5000)));
+        (int seed, List<Vector2> candidates, Vector2[] far) = Seed(list, (all, far) => all.Distinct().Count() == all.Count);
+        (DrunkardsWalk walk, MiscMapInformation map) = await ChestsOf(ammo, weapon, large, (uint)far.Length, seed);
         Assert.Equal(far, ChestCells(map));
-        List<Vector2> left = Candidates(await run, list);
+        List<Vector2> left = Candidates(walk, list);
         Assert.All(left, c => Assert.False(Far(walk, c)));
         // Some near candidates were drawn, rejected and left the list.
         Assert.True(left.Count < candidates.Count - far.Length);
+    }
+
+    [Theory]
+    [InlineData(1u, 0u, 0u, "ammoChestSpawns")]
+    [InlineData(0u, 1u, 0u, "weaponChestSpawns")]
+    [InlineData(0u, 0u, 1u, "weaponChestSpawns")]
+    public async Task MoreChestsThanFarCellsEndsWhenTheCandidatesRunOut(uint ammo, uint weapon, uint large, string list)
+    {
+        // A far cell listed twice is drawn again after its chest is placed.
+        (int seed, _, Vector2[] far) = Seed(list, (all, farCells) => farCells.Distinct().Count() < farCells.Count);
+        (DrunkardsWalk walk, MiscMapInformation map) = await ChestsOf(ammo, weapon, large, (uint)far.Length + 1, seed);
+        Assert.Equal(far, ChestCells(map));
+        Assert.Empty(Candidates(walk, list));
     }
 
     [Fact]
