@@ -79,7 +79,7 @@ public class EntityHealth : MonoBehaviour
         {
             entityDead = true;
             currentHealth = 0;
-            FreezeFrame.EnableFreeFrame(onDeathFreezeFrameLength);
+            FreezeFrame.EnableFreezeFrame(onDeathFreezeFrameLength);
             events.OnDeath.Invoke();
         }
     }

@@ -11,7 +11,7 @@ public class FreezeFrame : MonoBehaviour
     private int activeFreezes;
     private float timeScaleBeforeFreeze;
 
-    public static void EnableFreeFrame(float seconds)
+    public static void EnableFreezeFrame(float seconds)
     {
         if (instance == null)
         {

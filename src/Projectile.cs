@@ -150,7 +150,7 @@ public class Projectile : MonoBehaviour
                     // Knockback pushes along the projectile's direction of travel.
                     other.transform.GetComponent<EntityKnockback>().ApplyKnockback(velocity.normalized, knockbackIntensity);
 
-                    FreezeFrame.EnableFreeFrame(freezeFrameLength);
+                    FreezeFrame.EnableFreezeFrame(freezeFrameLength);
                     Destroy(gameObject);
                 }
                 else if (ProjectileCollisionTagEqual(otherTag, parentTag))

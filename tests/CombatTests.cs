@@ -222,9 +222,9 @@ public class CombatTests
     {
         Arena(39);
         Time.timeScale = 0.5f;
-        FreezeFrame.EnableFreeFrame(0.3f);
+        FreezeFrame.EnableFreezeFrame(0.3f);
         Play.Lines("wait 0.1");
-        FreezeFrame.EnableFreeFrame(0.05f);
+        FreezeFrame.EnableFreezeFrame(0.05f);
         Play.Lines("wait 0.1");
         Assert.Equal(0, Time.timeScale);
         Play.Lines("wait 0.15");
