@@ -153,20 +153,17 @@ public class DrunkardsWalk
             //Create floor at position of every walker.
             foreach (RandomWalker thisWalker in walkers)
             {
-                // A foreach variable cannot be modified, so this takes a copy. The walker's
-                // position is only read here.
-                var localThisWalker = thisWalker;
                 // With chanceToSpawnRoom at 0.5, about half of all walker steps carve a
                 // roomDimension square with its lower-left corner at the walker.
                 if (UnityEngine.Random.value < levelDef.chanceToSpawnRoom)
                 {
                     //Spawn room
-                    SpawnRoom((int) localThisWalker.pos.x, (int) localThisWalker.pos.y, ref floorTileCount);
+                    SpawnRoom((int) thisWalker.pos.x, (int) thisWalker.pos.y, ref floorTileCount);
                 }
                 else
                 {
                     //Spawn Standard floor.
-                    PlaceFloor((int) localThisWalker.pos.x, (int) localThisWalker.pos.y, ref floorTileCount);
+                    PlaceFloor((int) thisWalker.pos.x, (int) thisWalker.pos.y, ref floorTileCount);
                 }
             }
 
@@ -217,8 +214,7 @@ public class DrunkardsWalk
                 // walkers can themselves spawn within the same pass.
                 if (UnityEngine.Random.value < levelDef.chanceWalkerSpawn && walkers.Count < levelDef.maxWalkers)
                 {
-                    RandomWalker newWalker;
-                    newWalker = new RandomWalker();
+                    RandomWalker newWalker = new RandomWalker();
                     newWalker.dir = RandomDirection();
                     newWalker.pos = walkers[i].pos;
                     walkers.Add(newWalker);
@@ -247,7 +243,7 @@ public class DrunkardsWalk
                     // 0.8 on a 100x100 grid, the loop ends after more than 8000 floor cells, start
                     // cells included. If the border makes that target unreachable, only
                     // iterationSteps ends the loop.
-                    if (((float) floorTileCount / (float) grid.Length) > levelDef.percentToFill)
+                    if (((float) floorTileCount / grid.Length) > levelDef.percentToFill)
                     {
                         exitLoop = true;
                     }
@@ -564,9 +560,7 @@ public class DrunkardsWalk
     //Spawns a prefab
     private void Spawn(float x, float y, GameObject toSpawn)
     {
-        {
-            UnityEngine.Object.Instantiate(toSpawn, new Vector3(x, y, 0.0f), Quaternion.identity);
-        }
+        UnityEngine.Object.Instantiate(toSpawn, new Vector3(x, y, 0.0f), Quaternion.identity);
     }
 
     //Helps determine if a placement on the map is valid. 
@@ -743,7 +737,7 @@ public class DrunkardsWalk
             {
                 // The float Range includes both ends. After rounding, cells run from mapBorderSize
                 // to the far limit minus 1.
-                randomPos = (Vector2) new Vector3(Mathf.RoundToInt(UnityEngine.Random.Range(mapInfo.mapBorderSize,
+                randomPos = new Vector2(Mathf.RoundToInt(UnityEngine.Random.Range(mapInfo.mapBorderSize,
                         mapInfo.levelWidth - mapInfo.mapBorderSize - 1)),
                     Mathf.RoundToInt(UnityEngine.Random.Range(mapInfo.mapBorderSize,
                         mapInfo.levelHeight - mapInfo.mapBorderSize - 1)));
@@ -800,7 +794,7 @@ public class DrunkardsWalk
         float ammoChest = l.chestChances.ammoChestChance;
 
         // Get XP Canister def
-        float xpCanestChest = l.chestChances.XPCanisterChance;
+        float xpCanister = l.chestChances.XPCanisterChance;
 
         // Get weapon chest def
         float weaponChest = l.chestChances.weaponChestChance; 
@@ -853,7 +847,7 @@ public class DrunkardsWalk
             while (maxXPCanistersToSpawn > 0)
             {
                 // Get random value against our percentage to spawn
-                if (UnityEngine.Random.Range(0.0f, 1.0f) < xpCanestChest)
+                if (UnityEngine.Random.Range(0.0f, 1.0f) < xpCanister)
                 {
                     // Create spot in dictionary
                     chestDictionary["XP Canister"] = chestDictionary["XP Canister"] + 1;
@@ -910,7 +904,7 @@ public class DrunkardsWalk
             int attempts = 0;
             do
             {
-                randomPos = (Vector2) new Vector3(
+                randomPos = new Vector2(
                     Mathf.RoundToInt(
                         UnityEngine.Random.Range(mapInfo.mapBorderSize,
                             mapInfo.levelWidth - mapInfo.mapBorderSize - 1)),
