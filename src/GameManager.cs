@@ -282,7 +282,7 @@ public class GameManager : MonoBehaviour
     {
         // The count is treated as still including the enemy that just died: 2 children means one
         // survivor, and 1 or fewer clears the level.
-        float enemyLeft = levelGenerator.miscMapInformation.enemyParent.transform.childCount;
+        int enemyLeft = levelGenerator.miscMapInformation.enemyParent.transform.childCount;
         if (enemyLeft == 2)
         {
             Debug.Log("One Enemy Remains");

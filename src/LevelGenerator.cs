@@ -109,11 +109,10 @@ public class LevelGenerator : MonoBehaviour
     //This one is used by the GameManager to set goto the level we need
     public void SetLevel(int levelNum)
     {
-        int l = levelNum;
         // Only 1 to levelSet.Count is accepted; other values leave the current level in place.
-        if (l <= levelSet.Count && l > 0)
+        if (levelNum <= levelSet.Count && levelNum > 0)
         {
-            level = l;
+            level = levelNum;
 
             ClearTileMaps();
             levelDefinition = levelSet[level - 1];

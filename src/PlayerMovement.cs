@@ -61,6 +61,6 @@ public class PlayerMovement : MonoBehaviour
         canMove = false;
         // Zeroes the body's velocity so the player does not coast while movement is disabled, such
         // as during a pause.
-        playerRigi.velocity = new Vector2(0, 0);
+        playerRigi.velocity = Vector2.zero;
     }
 }

@@ -200,7 +200,7 @@ public class Projectile : MonoBehaviour
         events.OnProjectileBounce.Invoke();
         velocity = MathLibrary.ReflectVectorAcrossNormal(velocity, normal);
         // The rate is the share of speed lost. 0.75 keeps a quarter, so 20 becomes 5.
-        velocity *= (float)(1.0 - velocityDecayRatePerBounce);
+        velocity *= 1f - velocityDecayRatePerBounce;
         transform.rotation = Quaternion.identity;
         Vector2 velocityNormalized = velocity.normalized;
         // Minus 90 so the sprite's up axis points along the new velocity.
